@@ -492,10 +492,10 @@ public class LootChestScript : MonoBehaviour
                     AssignChestItem(Rarity.Extraordinary, itemType);
                 }
             }
-            else
+            else if (greyItems.Count + greenItems.Count + blueItems.Count + purpleItems.Count + goldItems.Count == 0)
             {
                 // Leaves the loop when every bucket is empty, so the chest can hold fewer than
-                // totalItems.
+                // totalItems. A roll above the buckets that still hold wands is rolled again.
                 break;
             }
         }

@@ -1,0 +1,14 @@
+using System;
+
+/// <summary>
+/// Draws a bool field as an inspector button with the given label. It has no behaviour.
+/// </summary>
+public class BoolToButtonAttribute : Attribute
+{
+    public string label;
+
+    public BoolToButtonAttribute(string label)
+    {
+        this.label = label;
+    }
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class Wand
+{
+    public Rarity rarity;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WandScript : MonoBehaviour
+{
+    public Wand wand;
+}
