@@ -48,7 +48,9 @@ public static class Program
         switch (words[0])
         {
             case "type":
-                UnityEngine.Object.FindObjectOfType<TMP_InputField>().text = rest;
+                TMP_InputField field = UnityEngine.Object.FindObjectOfType<TMP_InputField>();
+                if (!field) { return "No class-code field in this scene.\n"; }
+                field.text = rest;
                 break;
             case "click":
                 for (int split = words.Length - 1; split > 1; split--)
@@ -70,13 +72,17 @@ public static class Program
                 if (words.Length > 1 && !trigger) { return "No active object named " + rest + ".\n"; }
                 GameObject localPlayer = GameObject.FindGameObjectsWithTag("Player")
                     .FirstOrDefault(p => !PhotonNetwork.IsConnected || p.GetPhotonView().IsMine);
-                Engine.Stay(trigger, localPlayer ? localPlayer.GetComponent<Collider>() : null);
+                if (trigger && !localPlayer) { return "No local player in this scene.\n"; }
+                Engine.Stay(trigger, trigger ? localPlayer.GetComponent<Collider>() : null);
                 break;
             case "join":
-                PhotonNetwork.CurrentRoom.AddPlayer();
-                break;
             case "leave":
-                PhotonNetwork.CurrentRoom.RemovePlayer(PhotonNetwork.CurrentRoom.Players.Values.Last(p => p != PhotonNetwork.LocalPlayer));
+                if (!PhotonNetwork.InRoom) { return "Not in a room.\n"; }
+                if (words[0] == "join") { PhotonNetwork.CurrentRoom.AddPlayer(); }
+                else if (PhotonNetwork.CurrentRoom.PlayerCount > 1)
+                {
+                    PhotonNetwork.CurrentRoom.RemovePlayer(PhotonNetwork.CurrentRoom.Players.Values.Last(p => p != PhotonNetwork.LocalPlayer));
+                }
                 break;
             case "wait":
                 Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));

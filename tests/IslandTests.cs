@@ -85,8 +85,9 @@ public class IslandTests : GameTest
         SceneManager.LoadScene("GameIsland");
         Generator generator = Object.FindObjectOfType<GameGenerator>().generator;
         generator.levels.RemoveAt(8);
-        generator.testLevels.Add(Scenes.levels[8]);
+        generator.testLevels.AddRange(new[] { Scenes.levels[8], Scenes.levels[0] });
         Engine.Step();
+        Assert.Equal(9, generator.levels.Count);
         Assert.Equal(9, Sections().Count);
     }
 
@@ -122,18 +123,32 @@ public class IslandTests : GameTest
     [Fact]
     public void ChestsRollTheirItemsFromTheRarityBuckets()
     {
+        foreach (LootChestScript prefabChest in Scenes.levels.SelectMany(l => l.transform.Cast<Transform>()).Select(t => t.GetComponent<LootChestScript>()).Where(c => c))
+        {
+            prefabChest.totalItems = 5;
+        }
         Scenes.levels[0].transform.GetChild(1).GetComponent<LootChestScript>().guaranteeGoldItem = true;
+        Load("Launcher");
+        Find<GameGenerator>("Game Generator").SendRandomSeed(12345678);
+        PhotonNetwork.ConnectUsingSettings();
         Load("GameIsland");
         foreach (GameObject chestObject in GameObject.FindGameObjectsWithTag("LootChest"))
         {
             List<GameObject> items = chestObject.GetComponent<LootChestScript>().chestItems;
-            Assert.Equal(3, items.Count);
+            Assert.Equal(5, items.Count);
             Assert.True(items.Count(i => i.tag == "Potion") <= 2);
             List<GameObject> wands = items.Where(i => i.tag == "Wand").ToList();
             Assert.Equal(wands.Count, wands.Distinct().Count());
         }
         Transform goldChest = Part(Sections().First(s => s.name == "Level 1(Clone)").transform, "Chest 1.1");
         Assert.Equal("Extraordinary Wand", goldChest.GetComponent<LootChestScript>().chestItems[0].name);
+        GameObject stray = new GameObject("Stray Chest");
+        stray.transform.position = Part(goldChest.parent, "Disco Ball").position + new Vector3(0, 5, 0);
+        LootChestScript strayChest = stray.AddComponent<LootChestScript>();
+        strayChest.totalItems = 2;
+        Engine.Step();
+        Assert.Same(goldChest.parent, stray.transform.parent);
+        Assert.Equal(2, strayChest.chestItems.Count);
 
         Load("Launcher");
         LootChestScript lone = new GameObject("Lone Chest").AddComponent<LootChestScript>();

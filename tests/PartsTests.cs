@@ -61,13 +61,13 @@ public class PartsTests : GameTest
         bounds.AddComponent<TurnOffBounds>();
         bounds.AddComponent<Collider>();
         TutorialIsland tutorial = Find<TutorialIsland>("Tutorial");
+        tutorial.ActivateText(9);
+        Assert.DoesNotContain(tutorial.prompts.Append(tutorial.barsUI).Append(tutorial.mapUI).Append(tutorial.inventoryUI), o => o.activeSelf);
         tutorial.ActivateText(2);
         Engine.Step();
         Assert.True(bounds.GetComponent<Collider>().enabled);
         Assert.Equal(new[] { 2 }, Enumerable.Range(0, 5).Where(i => tutorial.prompts[i].activeSelf));
         Assert.Equal((false, true, false), (tutorial.barsUI.activeSelf, tutorial.mapUI.activeSelf, tutorial.inventoryUI.activeSelf));
-        tutorial.ActivateText(9);
-        Assert.DoesNotContain(tutorial.prompts.Append(tutorial.barsUI).Append(tutorial.mapUI).Append(tutorial.inventoryUI), o => o.activeSelf);
 
         Load("Launcher");
         new GameObject("Tester").AddComponent<LevelTester>().testPlayer = Scenes.player;

@@ -23,7 +23,7 @@ namespace Photon.Realtime
 
     public enum DisconnectCause
     {
-        None, DisconnectByClientLogic
+        DisconnectByClientLogic
     }
 
     public class Player

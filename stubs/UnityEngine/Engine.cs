@@ -507,7 +507,7 @@ namespace UnityEngine
 
     public enum LogType
     {
-        Error, Assert, Warning, Log, Exception
+        Error, Warning, Log, Exception
     }
 
     public static class Application

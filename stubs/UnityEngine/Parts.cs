@@ -48,7 +48,7 @@ namespace UnityEngine
         /// </summary>
         public void AddForce(Vector3 force)
         {
-            velocity += force * Time.deltaTime / mass;
+            velocity += force * (Time.deltaTime / mass);
         }
     }
 
