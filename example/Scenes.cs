@@ -121,6 +121,7 @@ public static class Scenes
     {
         GameObject child = new GameObject(name);
         child.transform.parent = parent.transform;
+        child.transform.position = parent.transform.position;
         return child;
     }
 

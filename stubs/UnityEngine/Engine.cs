@@ -384,6 +384,12 @@ namespace UnityEngine
                 foreach (object item in list) { newList.Add(Map(item, map)); }
                 return newList;
             }
+            if (value is IDictionary dictionary && type.IsGenericType)
+            {
+                IDictionary newDictionary = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry entry in dictionary) { newDictionary[entry.Key] = Map(entry.Value, map); }
+                return newDictionary;
+            }
             if (OwnSerializable(type))
             {
                 object newValue = RuntimeHelpers.GetUninitializedObject(type);
