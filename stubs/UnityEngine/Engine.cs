@@ -50,8 +50,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// From the next frame on, other stands in trigger's trigger (OnTriggerStay each frame,
-        /// before Update); a null trigger ends it.
+        /// From the next frame on, other stands in triggerObject's trigger (OnTriggerStay each
+        /// frame, before Update); a null triggerObject ends it.
         /// </summary>
         public static void Stay(GameObject triggerObject, Collider other)
         {
@@ -67,13 +67,16 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// One frame: wakes what was added, then Start, OnTriggerStay, Update, coroutines and due
+        /// animation events; keys are released and a scene load asked for happens at the end.
+        /// </summary>
         public static void Step()
         {
             inFrame = true;
             frame++;
             Input.NextFrame();
-            Component[] all = Components().ToArray();
-            foreach (Component c in all)
+            foreach (Component c in Components().ToArray())
             {
                 if (!c.awoken && !c.destroyed && c.gameObject.activeInHierarchy) { Wake(c); }
             }
