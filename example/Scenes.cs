@@ -16,7 +16,7 @@ public static class Scenes
     public static GameObject llama;
     public static List<GameObject> levels = new List<GameObject>();
     public static List<GameObject> wands = new List<GameObject>();
-    public static List<GameObject> potions = new List<GameObject>();
+    static List<GameObject> potions = new List<GameObject>();
     static GameObject hairStyle;
 
     public static void Register()
@@ -138,7 +138,7 @@ public static class Scenes
         return gameObject;
     }
 
-    public static GameGenerator BuildGameGenerator()
+    static GameGenerator BuildGameGenerator()
     {
         GameObject holder = new GameObject("Game Generator") { tag = "Game Generator" };
         GameGenerator gameGenerator = holder.AddComponent<GameGenerator>();
@@ -199,7 +199,6 @@ public static class Scenes
         mapCam.transform.position = new Vector3(0, 500, 0);
         mapCam.transform.rotation = Quaternion.Euler(90, 0, 0);
         Camera camera = mapCam.AddComponent<Camera>();
-        camera.orthographic = true;
         camera.orthographicSize = Screen.height / 2;
         mapCam.AddComponent<MapScript>().mapPanel = Inactive(Child(mapCam, "Map Panel"));
 

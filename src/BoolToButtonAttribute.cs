@@ -5,10 +5,7 @@ using System;
 /// </summary>
 public class BoolToButtonAttribute : Attribute
 {
-    public string label;
-
     public BoolToButtonAttribute(string label)
     {
-        this.label = label;
     }
 }

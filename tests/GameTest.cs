@@ -19,7 +19,6 @@ public abstract class GameTest
     {
         Engine.Reset();
         PhotonNetwork.Reset();
-        GridHandler.initializing = false;
         Scenes.Register();
         Application.logMessageReceivedThreaded += (message, stackTrace, type) => logs.Add(type + ": " + message);
     }

@@ -59,7 +59,7 @@ namespace Photon.Realtime
 
         public bool IsVisible { get; set; } = true;
 
-        public Player MasterClient { get; internal set; }
+        internal Player MasterClient { get; set; }
 
         /// <summary>
         /// Another client joins; the first one in is the master.

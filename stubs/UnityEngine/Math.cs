@@ -187,15 +187,13 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Nothing reads a ray: there is no physics world to cast it into.
+    /// </summary>
     public struct Ray
     {
-        public Vector3 origin;
-        public Vector3 direction;
-
         public Ray(Vector3 origin, Vector3 direction)
         {
-            this.origin = origin;
-            this.direction = direction;
         }
     }
 

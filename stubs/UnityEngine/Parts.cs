@@ -121,11 +121,10 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic;
         public float orthographicSize = 5;
 
         /// <summary>
-        /// For an orthographic camera: the screen point's place on the view, z along the view.
+        /// The camera is orthographic: the screen point's place on the view, z along the view.
         /// </summary>
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
