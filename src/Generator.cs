@@ -42,7 +42,8 @@ public class Generator
         testLevels.Clear();
         hairColors.Clear();
         playerTextures.Clear();
-        // After Clear, prefabObjects no longer references the other lists.
+        // prefabObjects is emptied and then references the same, now empty, lists again.
         prefabObjects.Clear();
+        prefabObjects.Add(levels); prefabObjects.Add(hairStyles); prefabObjects.Add(wands); prefabObjects.Add(testLevels);
     }
 }

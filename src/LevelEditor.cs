@@ -49,7 +49,7 @@ public class LevelEditor : MonoBehaviour
     void Start()
 	{
 		// The dummy player is hidden when play starts so it does not stay in the scene.
-		if(dummyPlayer)
+		if(dummyPlayer && Application.isPlaying)
 		{
 			dummyPlayer.SetActive(false);
 		}

@@ -9,6 +9,7 @@ public class SpectatorController : MonoBehaviour
 {
     private BasicCameraBehaviour basicCameraBehaviour;
     private GameObject player;
+    private GameObject spectatedPlayer;
 
     private bool localPlayerFound;
 
@@ -96,12 +97,12 @@ public class SpectatorController : MonoBehaviour
     /// </summary>
     public void SpectatePlayer(Transform t) {
         if (t) {
-            if (player) {
-                PlayerBase pb = player.GetComponent<PlayerBase>();
+            if (spectatedPlayer) {
+                PlayerBase pb = spectatedPlayer.GetComponent<PlayerBase>();
                 pb.SetSpectating(false);
             }
 
-            player = t.gameObject;
+            spectatedPlayer = t.gameObject;
             PlayerBase pbase = t.GetComponent<PlayerBase>();
             pbase.SetSpectating(true);
             // Kept so SwitchSpectate can find the watched player's position in playerObjs.

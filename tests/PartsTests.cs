@@ -104,6 +104,6 @@ public class PartsTests : GameTest
         generator.wands.Add(Scenes.wands[0]);
         generator.Clear();
         Assert.Empty(generator.levels.Concat(generator.wands).Concat(generator.prefabObjects.SelectMany(l => l)));
-        Assert.Empty(generator.prefabObjects);
+        Assert.True(generator.prefabObjects.SequenceEqual(new[] { generator.levels, generator.hairStyles, generator.wands, generator.testLevels }));
     }
 }

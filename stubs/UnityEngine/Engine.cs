@@ -525,6 +525,11 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceivedThreaded;
 
+        /// <summary>
+        /// Always true: this host has no editor, so scripts only run in play.
+        /// </summary>
+        public static bool isPlaying => true;
+
         internal static void Clear()
         {
             logMessageReceivedThreaded = null;
