@@ -31,7 +31,7 @@ public class ErrorLogger : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        LogEndOfExcution();
+        LogEndOfExecution();
     }
 
     void Update()
@@ -132,7 +132,7 @@ public class ErrorLogger : MonoBehaviour
         }
     }
 
-    void LogEndOfExcution()
+    void LogEndOfExecution()
     {
         using (StreamWriter sw = File.AppendText(path))
         {

@@ -14,7 +14,7 @@ public class SpectatorController : MonoBehaviour
     private bool localPlayerFound;
 
     private GameObject[] playerObjs;
-    private int currentSpectaingPlayerViewID;
+    private int currentSpectatingPlayerViewID;
 
     void Start() {
         Transform cameraPivot = GameObject.FindGameObjectWithTag("Camera Pivot").transform;
@@ -52,7 +52,7 @@ public class SpectatorController : MonoBehaviour
             PlayerBase pb;
             if (pb = playerObjs[i].GetComponent<PlayerBase>()) {
 
-                if (pb.photonView && pb.photonView.ViewID == currentSpectaingPlayerViewID) {
+                if (pb.photonView && pb.photonView.ViewID == currentSpectatingPlayerViewID) {
                     if (left) {
                         //If they are at the beginning of the array then just goto the last person
                         if (prev) {
@@ -106,7 +106,7 @@ public class SpectatorController : MonoBehaviour
             PlayerBase pbase = t.GetComponent<PlayerBase>();
             pbase.SetSpectating(true);
             // Kept so SwitchSpectate can find the watched player's position in playerObjs.
-            currentSpectaingPlayerViewID = pbase.photonView.ViewID;
+            currentSpectatingPlayerViewID = pbase.photonView.ViewID;
             basicCameraBehaviour.ChangeCameraTarget(t);
         }
 
