@@ -41,11 +41,8 @@ public class DiscoBall : MonoBehaviour {
             
         }
 
-        Vector3 newColorRot = new Vector3(SpinColorWheel(colorRot.x), SpinColorWheel(colorRot.y), SpinColorWheel(colorRot.z));
-        Vector3 newLightRot = new Vector3(UpdateAngle(lightRot.x, 0), UpdateAngle(lightRot.y, 1), UpdateAngle(lightRot.z, 2));
-
-        colorRot = newColorRot;
-        lightRot = newLightRot;
+        colorRot = new Vector3(SpinColorWheel(colorRot.x), SpinColorWheel(colorRot.y), SpinColorWheel(colorRot.z));
+        lightRot = new Vector3(UpdateAngle(lightRot.x, 0), UpdateAngle(lightRot.y, 1), UpdateAngle(lightRot.z, 2));
     }
 
     /// <summary>
@@ -54,8 +51,7 @@ public class DiscoBall : MonoBehaviour {
     /// </summary>
     float SpinColorWheel(float color)
     {
-        color = (color >= 1 ? 0 : color += .0025f);
-        return color;
+        return color >= 1 ? 0 : color + .0025f;
     }
 
     /// <summary>
@@ -66,17 +62,15 @@ public class DiscoBall : MonoBehaviour {
     float UpdateAngle(float angle, int spot){
         if(angle >= 60 || angle <= 45)
         {
-            signs[spot] = -(signs[spot]);
+            signs[spot] = -signs[spot];
         }
-        angle += (signs[spot]) * .25f;
+        angle += signs[spot] * .25f;
         return angle;
     }
 
     float Vector3Average(Vector3 myVector)
     {
-        float average = myVector.x + myVector.y + myVector.z;
-        average /= 3;
-        return average;
+        return (myVector.x + myVector.y + myVector.z) / 3;
     }
 
 }

@@ -75,8 +75,6 @@ public class ErrorLogger : MonoBehaviour
 
     static bool CanISendToServer(string stackTrace)
     {
-        bool canISend = true;
-
         // Expired entries are dropped first, so a stack trace can be sent again after its stored
         // expiry time.
         RemoveOldSends();
@@ -85,11 +83,11 @@ public class ErrorLogger : MonoBehaviour
         {
             if (element.Key == stackTrace)
             {
-                return (canISend = false);
+                return false;
             }
         }
 
-        return canISend;
+        return true;
     }
 
     static void RemoveOldSends()

@@ -60,10 +60,7 @@ public class Launcher : MonoBehaviourPunCallbacks
         // client in the same order.
         LootRandomizer.chestIndex = 0;
 
-        string region = "us";
-        // The region stays "us" only if the selected enum has no token; when the lookup succeeds
-        // it overwrites that value.
-        if (cloudRegionTokens.TryGetValue(cloudRegion, out region))
+        if (cloudRegionTokens.TryGetValue(cloudRegion, out string region))
         {
             PhotonNetwork.PhotonServerSettings.AppSettings.FixedRegion = region;
         }
@@ -115,7 +112,7 @@ public class Launcher : MonoBehaviourPunCallbacks
         Debug.Log("OnJoinedRoom() called by PUN. Now this client is in a room.");
         if (testPlay == true && testPlayer != null)
         {
-            GameObject one = Instantiate(testPlayer, new Vector3(0, 200, 0), Quaternion.identity);
+            Instantiate(testPlayer, new Vector3(0, 200, 0), Quaternion.identity);
         }
         else
         {

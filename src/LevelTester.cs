@@ -13,11 +13,11 @@ public class LevelTester : MonoBehaviour {
             // above the origin.
             if (SceneManager.GetActiveScene().name == "Tutorial Island")
             {
-                GameObject two = Instantiate(testPlayer, new Vector3(72, 0, 105), Quaternion.identity);
+                Instantiate(testPlayer, new Vector3(72, 0, 105), Quaternion.identity);
             }
             else
             {
-                GameObject one = Instantiate(testPlayer, new Vector3(0, 200, 0), Quaternion.identity);
+                Instantiate(testPlayer, new Vector3(0, 200, 0), Quaternion.identity);
             }
         }
         else

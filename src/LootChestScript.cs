@@ -261,7 +261,7 @@ public class LootChestScript : MonoBehaviour
         {
             // Items fan out 45 degrees apart starting at -72; five items span -72 to 108 degrees
             // around the chest's forward direction.
-            Vector3 dir = Quaternion.Euler(0, i * 45 + -72, 0) * transform.forward;
+            Vector3 dir = Quaternion.Euler(0, i * 45 - 72, 0) * transform.forward;
             Vector3 posItem = transform.position;
             posItem.y = posItem.y + 1.75f;
             GameObject item = null;
@@ -558,7 +558,7 @@ public class LootChestScript : MonoBehaviour
                 }
                 GameObject item = p.gameObject;
                 // Same fan angles as on the master, so the items fly in the same directions.
-                Vector3 dir = Quaternion.Euler(0, i * 45 + -72, 0) * transform.forward;
+                Vector3 dir = Quaternion.Euler(0, i * 45 - 72, 0) * transform.forward;
                 StartCoroutine(WaitAndForceItemsOut(item.GetComponent<ItemScript>(), dir));
             }
         }

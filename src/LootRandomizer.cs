@@ -47,7 +47,7 @@ public class LootRandomizer : MonoBehaviour
     {
         // Range(5, 16) picks 5 to 15 chests. With fewer than 7 chests in total, all of them are
         // turned on.
-        int pickAmount = UnityEngine.Random.Range(5, (16));
+        int pickAmount = UnityEngine.Random.Range(5, 16);
         if (lootChests.Count >= 7)
         {
             for (int i = 0; i < pickAmount; i++)

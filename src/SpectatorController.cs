@@ -88,8 +88,7 @@ public class SpectatorController : MonoBehaviour
 
     }
     public void SpectateAnyPlayer() {
-        Transform spectatePlayer = PlayerBase.GetNewCameraTargetTransform();
-        SpectatePlayer(spectatePlayer);
+        SpectatePlayer(PlayerBase.GetNewCameraTargetTransform());
     }
     /// <summary>
     /// A null target is ignored. The previous player's spectating flag is cleared before the new

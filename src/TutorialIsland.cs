@@ -15,8 +15,7 @@ public class TutorialIsland : MonoBehaviour
     /// </summary>
     public void ActivateText(int prompt) {
         for (int i = 0; i < prompts.Count; i++) {
-            bool toggle = (i == prompt);
-            prompts[i].SetActive(toggle);
+            prompts[i].SetActive(i == prompt);
         }
         // Prompt 1 shows the bars, 2 the map, and 3 or 4 the inventory. Any other value, including
         // 0, hides all three.
